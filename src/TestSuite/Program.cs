@@ -1,0 +1,4 @@
+namespace TestSuite
+{
+    public delegate void TestDelegate();
+ }
