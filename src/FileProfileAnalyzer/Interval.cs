@@ -30,7 +30,7 @@ namespace FileProfileAnalyzer
 
             foreach( IntervalPoint p in intervalPoint)
             {
-                if( currentLocation != p.location)
+                if( currentLocation != p.location && count > 0)
                 {
                     result.Add(new IntervalAndCount(currentLocation, p.location, count));
                 }

@@ -60,21 +60,8 @@ namespace FileProfileAnalyzer
                 throw new InvalidDataException("The file \"" + fileName + "\" does not contain valid profile data");
             }
             
-            mPerPathTables = mTable.GetPerPathTables();
+            UpdatePerPathTables();
 
-            long duplicateData;
-            long longDuplicateData;
-            long totalData;
-
-            foreach (Table pathTable in mPerPathTables)
-            {
-                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Read);
-                pathTable.Rows[0].SetInt64((int)Table.Row.Field.Read_Duplicate, duplicateData);
-
-                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Write);
-                pathTable.Rows[0].SetInt64((int)Table.Row.Field.Write_Duplicate, duplicateData);
-            }
-            
             mFileName = fileName;
 
             mDateTime = File.GetLastWriteTime(fileName);
@@ -99,6 +86,12 @@ namespace FileProfileAnalyzer
                 mDateTime = DateTime.FromBinary(long.Parse(attribDateTime.Value));
             }
 
+            XmlAttribute attribDataFormat = element.GetAttributeNode("DataFormat");
+            if (attribDataFormat != null)
+            {
+                mDataFormat = (DataFormatType)Enum.Parse(typeof(DataFormatType), attribDataFormat.Value);
+            }
+
             XmlNodeList tables = element.GetElementsByTagName("Table");
             if (tables.Count != 1)
             {
@@ -106,7 +99,26 @@ namespace FileProfileAnalyzer
             }
 
             mTable.FromXmlNode(tables[0]);
+            UpdatePerPathTables();
+        }
+
+        // Splits the table per path and puts each path's duplicate read and write on its first row
+        private void UpdatePerPathTables()
+        {
             mPerPathTables = mTable.GetPerPathTables();
+
+            long duplicateData;
+            long longDuplicateData;
+            long totalData;
+
+            foreach (Table pathTable in mPerPathTables)
+            {
+                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Read);
+                pathTable.Rows[0].SetInt64((int)Table.Row.Field.Read_Duplicate, duplicateData);
+
+                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Write);
+                pathTable.Rows[0].SetInt64((int)Table.Row.Field.Write_Duplicate, duplicateData);
+            }
         }
 
         // Save a profile to an xml node
@@ -121,6 +133,10 @@ namespace FileProfileAnalyzer
             XmlAttribute attribDateTime = document.CreateAttribute("DateTime");
             attribDateTime.Value = mDateTime.ToBinary().ToString();
             root.Attributes.Append(attribDateTime);
+
+            XmlAttribute attribDataFormat = document.CreateAttribute("DataFormat");
+            attribDataFormat.Value = mDataFormat.ToString();
+            root.Attributes.Append(attribDataFormat);
 
             root.AppendChild(mTable.ToXmlNode(document));
 

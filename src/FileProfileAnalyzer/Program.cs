@@ -69,6 +69,14 @@ namespace FileProfileAnalyzer
             
 
             }
+            else
+            {
+                Console.WriteLine("Usage: FileProfileAnalyzer.exe [options] [profile]" + Environment.NewLine
+                    + "  -h              shows this help" + Environment.NewLine
+                    + "  -f<file>        opens the profile <file> (as does a bare <file>)" + Environment.NewLine
+                    + "  -t<start>-<end> shows the events from <start> to <end> (microseconds); either may be left out" + Environment.NewLine
+                    + "  -l<time>        shows the events of the last <time> microseconds of the profile");
+            }
 
 
             if( allocatedInternalConsole == true)

@@ -16,6 +16,7 @@ namespace FileProfileAnalyzer
             TestSuite.TestSuite.Instance.Add( new TestDelegate( TestXBOX360ProfileLoader ) );
 
             TestSuite.TestSuite.Instance.Add( new TestDelegate( TestCommandLine ) );
+            TestSuite.TestSuite.Instance.Add( new TestDelegate( TestGraph ) );
         }
 
         public static void Run()
@@ -59,6 +60,8 @@ namespace FileProfileAnalyzer
             Assert.Condition(CommandLine.GetFileName(commandLineFileName, out fileName) && fileName == "file.txt");
             string commandLineFArgument = "FPA.exe -ffile.txt";
             Assert.Condition(CommandLine.GetFileName(commandLineFArgument, out fileName) && fileName == "file.txt");
+            string commandLineQuoted = "\"C:\\Program Files\\FPA.exe\" -l5 \"my file.txt\"";
+            Assert.Condition(CommandLine.GetFileName(commandLineQuoted, out fileName) && fileName == "my file.txt");
         }
 
         private static void TestCommandLineTimeRange()
@@ -286,6 +289,14 @@ namespace FileProfileAnalyzer
             projectFromNode.FromXmlNode( document.FirstChild );
 
             Assert.Condition( project.Profiles.Count == projectFromNode.Profiles.Count, "Save -> Load does not work" );
+
+            // a Windows profile keeps its format, writes and duplicates
+            Profile profile = new Profile();
+            profile.LoadData( "testdata/simple_profiler.xml" );
+            Profile profileFromNode = new Profile();
+            profileFromNode.FromXmlNode( profile.ToXmlNode( document ) );
+            Assert.Condition( profileFromNode.DataFormat == Profile.DataFormatType.Windows, "Save -> Load format" );
+            Assert.Condition( profileFromNode.Table.CreateTotalsSummaryString() == profile.Table.CreateTotalsSummaryString(), "Save -> Load totals" );
         }
 
         private static void TestSimpleProfilerProfileLoader()
@@ -335,6 +346,115 @@ namespace FileProfileAnalyzer
 
             // file details
             TestTablePerPath();
+
+            // totals, filters and time lookup
+            TestTableTotalsSummary();
+            TestTableFilter();
+            TestTableRowOnTime();
+        }
+
+        private static void TestTableTotalsSummary()
+        {
+            Assert.Condition( new Table().CreateTotalsSummaryString() == string.Empty, "empty table" );
+
+            Table table = new Table();
+            Table.Row row = new Table.Row();
+            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 2000 );
+            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 3000 );
+            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 6000 );
+            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 1572864 );
+            table.Rows.Add( row );
+            row = new Table.Row();
+            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 10000 );
+            row.SetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX, 4000 );
+            row.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 2048 );
+            table.Rows.Add( row );
+            table.Update();
+            table.Rows[ 0 ].SetInt64( (int)Table.Row.Field.Read_Duplicate, 512 );
+
+            string summary = table.CreateTotalsSummaryString();
+            Assert.Condition( summary.Contains( "Total time = 14 ms" ), summary );
+            Assert.Condition( summary.Contains( "Seek time = 2 ms" ) && summary.Contains( "Delay time = 1 ms" ) && summary.Contains( "Idle time = 4 ms" ), summary );
+            Assert.Condition( summary.Contains( "Read = 1.50 MB" ) && summary.Contains( "Write = 2.00 KB" ), summary );
+            Assert.Condition( summary.Contains( "Duplicate read = 512 bytes" ), summary );
+        }
+
+        private static void TestTableFilter()
+        {
+            Table.Row row = new Table.Row();
+            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
+            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000 );
+            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 500 );
+
+            System.Collections.Generic.List<Table.Row.IFilter> filters = new System.Collections.Generic.List<Table.Row.IFilter>();
+            Assert.Condition( row.Filter( filters ), "no filter" );
+
+            filters.Add( new Table.Row.StringFilter( "A:", (int)Table.ColumnIndex.DEVICE_INDEX ) );
+            filters.Add( new Table.Row.RangeFilter( 400, 500, (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ) );
+            filters.Add( new Table.Row.TimeFilter( 1200, 1500 ) );
+            Assert.Condition( row.Filter( filters ), "inside and on the bounds" );
+            Assert.Condition( new Table.Row.TimeFilter( 0, 1000 ).Filter( row ), "start on the bound" );
+
+            Assert.Condition( !new Table.Row.StringFilter( "B:", (int)Table.ColumnIndex.DEVICE_INDEX ).Filter( row ), "other string" );
+            Assert.Condition( !new Table.Row.RangeFilter( 501, 600, (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ).Filter( row ), "out of range" );
+            Assert.Condition( !new Table.Row.TimeFilter( 1501, 2000 ).Filter( row ), "after the time" );
+
+            filters.Add( new Table.Row.TimeFilter( 0, 999 ) );
+            Assert.Condition( !row.Filter( filters ), "one filter fails" );
+        }
+
+        private static void TestTableRowOnTime()
+        {
+            Table table = new Table();
+            Table.Row row0 = new Table.Row();
+            row0.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 100 );
+            table.Rows.Add( row0 );
+            Table.Row row1 = new Table.Row();
+            row1.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000 );
+            row1.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 200 );
+            table.Rows.Add( row1 );
+
+            Assert.Condition( table.GetRowOnTime( 50 ) == row0, "within a row" );
+            Assert.Condition( table.GetRowOnTime( 500 ) == row0, "between rows" );
+            Assert.Condition( table.GetRowOnTime( 1200 ) == row1, "end of the last row" );
+            Assert.Condition( table.GetRowOnTime( 1201 ) == null, "past the end" );
+        }
+
+        private static void TestGraph()
+        {
+            Profile profile = new Profile();
+            profile.LoadData( "testdata/simple_profiler.xml" );
+            Table selected = new Table();
+            Graph graph = new ThroughputGraph();
+            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap( 300, 400 );
+
+            using( System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage( bitmap ) )
+            {
+                graph.Draw( graphics, 300, 400, new Table(), new System.Collections.Generic.List<Table.Row.IFilter>(), selected );
+
+                graph.Draw( graphics, 300, 400, profile.Table, new System.Collections.Generic.List<Table.Row.IFilter>(), selected );
+                Assert.Condition( HasColor( bitmap, System.Drawing.Color.FromArgb( 0, 128, 0 ) ), "inactive read drawn" );
+
+                selected.Rows.AddRange( profile.Table.Rows );
+                graph.Draw( graphics, 300, 400, profile.Table, new System.Collections.Generic.List<Table.Row.IFilter>(), selected );
+                Assert.Condition( !HasColor( bitmap, System.Drawing.Color.FromArgb( 0, 128, 0 ) ), "all rows active" );
+            }
+        }
+
+        private static bool HasColor( System.Drawing.Bitmap bitmap, System.Drawing.Color color )
+        {
+            for( int y = 0; y < bitmap.Height; y++ )
+            {
+                for( int x = 0; x < bitmap.Width; x++ )
+                {
+                    if( bitmap.GetPixel( x, y ).ToArgb() == color.ToArgb() )
+                    {
+                        return true;
+                    }
+                }
+            }
+
+            return false;
         }
 
         private static void TestTableRow()
@@ -555,6 +675,8 @@ namespace FileProfileAnalyzer
             row1.SetInt64( (int)Table.ColumnIndex.LOCATION_INDEX, 512 );
             row1.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 1024 );
             row1.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 2048 );
+            row1.SetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX, 50 );
+            row1.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 4096 );
             table.Rows.Add( row1 );
 
             // XML
@@ -596,6 +718,8 @@ namespace FileProfileAnalyzer
             Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.LOCATION_INDEX ) == 512, "WRITE - LOCATION_INDEX" );
             Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX ) == 1024, "WRITE - READ_OFFSET_INDEX" );
             Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 2048, "WRITE - READ_SIZE_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX ) == 50, "WRITE - WRITE_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX ) == 4096, "WRITE - WRITE_SIZE_INDEX" );
         }
 
         private static void TestTableUnique()

@@ -43,9 +43,21 @@ namespace TestSuite
                 text += entry.ToString();
             }
 
+            Console.Write(text);
+
             TestSuiteForm form = new TestSuiteForm();
             form.SetText(text);
             form.Show();
+        }
+
+        public int Succeeded
+        {
+            get { return mTotalSucceeded; }
+        }
+
+        public int Failed
+        {
+            get { return mTotalFailed; }
         }
 
         internal void Detail_AddSuccess()
