@@ -31,9 +31,8 @@ namespace FileProfileAnalyzer
         // The height of the whole graph in an area of the given size
         public int GetHeight(int width, int height)
         {
-            int graphWidth = width - LEFT_MARGIN - RIGHT_MARGIN;
-            int graphHeight = height - TOP_MARGIN - BOTTOM_MARGIN;
-            DetermineHeight(ref graphWidth, ref graphHeight);
+            int graphWidth, graphHeight;
+            GetGraphSize(width, height, out graphWidth, out graphHeight);
 
             return graphHeight + TOP_MARGIN + BOTTOM_MARGIN;
         }
@@ -41,9 +40,8 @@ namespace FileProfileAnalyzer
         // Draws the rows of the table that pass the filters into an area of the given size, the selected rows highlighted
         public void Draw(Graphics graphics, int width, int height, Table table, List<Table.Row.IFilter> filters, Table selected)
         {
-            int graphWidth = width - LEFT_MARGIN - RIGHT_MARGIN;
-            int graphHeight = height - TOP_MARGIN - BOTTOM_MARGIN;
-            DetermineHeight(ref graphWidth, ref graphHeight);
+            int graphWidth, graphHeight;
+            GetGraphSize(width, height, out graphWidth, out graphHeight);
             mGraphWidth = graphWidth;
 
             graphics.Clear(Color.White);
@@ -120,6 +118,14 @@ namespace FileProfileAnalyzer
 
         //--------------------
         #region - Private Methods -
+
+        // The size of the plot inside the axis margins of an area, as the graph determines it
+        private void GetGraphSize(int width, int height, out int graphWidth, out int graphHeight)
+        {
+            graphWidth = width - LEFT_MARGIN - RIGHT_MARGIN;
+            graphHeight = height - TOP_MARGIN - BOTTOM_MARGIN;
+            DetermineHeight(ref graphWidth, ref graphHeight);
+        }
 
         // The grid lines of one axis, with labels at the coarse steps: X in ms, Y in units of mYAxisScale
         private void DrawGrid(Graphics graphics, bool xAxis, int graphWidth, int graphHeight)

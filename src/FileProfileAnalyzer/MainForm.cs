@@ -457,6 +457,7 @@ namespace FileProfileAnalyzer
                 mTable = mProfile.PerPathTables[index - 1];
             }
 
+            UpdateFilterValues();
             UpdateViews();
         }
 
@@ -491,7 +492,6 @@ namespace FileProfileAnalyzer
             }
 
             mFilterCount.Text = mGraphView.Filters.Count + " active";
-            UpdateFilterValues();
             UpdateGraph();
         }
 
