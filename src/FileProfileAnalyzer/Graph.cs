@@ -186,6 +186,8 @@ namespace FileProfileAnalyzer
                     }
                 }
             }
+
+            format.Dispose();
         }
 
         private void DrawLegend(Graphics graphics)

@@ -21,7 +21,7 @@ namespace FileProfileAnalyzer
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
 				doc.Load(fileName);
-				XmlNode node = doc.FirstChild;
+				XmlNode node = doc.DocumentElement;
 				return node.Name == "SimpleProfiler";
 			}
 			catch (Exception)
@@ -45,7 +45,7 @@ namespace FileProfileAnalyzer
 				doc.XmlResolver = null;
 				doc.Load(fileName);
 
-				XmlNode top = doc.FirstChild;
+				XmlNode top = doc.DocumentElement;
 				if (top.Name != "SimpleProfiler")
 				{
 					throw new System.IO.InvalidDataException("File \"" + fileName + "\" is not valid SimpleProfiler data");

@@ -289,8 +289,7 @@ namespace FileProfileAnalyzer
                     string s = result[i].Rows[0].GetString(column);
 
                     if (s == tag
-                        || s == null
-                        || s == string.Empty)
+                        || (string.IsNullOrEmpty(s) && string.IsNullOrEmpty(tag)))
                     {
                         found = i;
                         break;

@@ -17,6 +17,7 @@ namespace FileProfileAnalyzer
 
             TestSuite.TestSuite.Instance.Add( new TestDelegate( TestCommandLine ) );
             TestSuite.TestSuite.Instance.Add( new TestDelegate( TestGraph ) );
+            TestSuite.TestSuite.Instance.Add( new TestDelegate( TestTestSuite ) );
         }
 
         public static void Run()
@@ -426,8 +427,8 @@ namespace FileProfileAnalyzer
             profile.LoadData( "testdata/simple_profiler.xml" );
             Table selected = new Table();
             Graph graph = new ThroughputGraph();
-            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap( 300, 400 );
 
+            using( System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap( 300, 400 ) )
             using( System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage( bitmap ) )
             {
                 graph.Draw( graphics, 300, 400, new Table(), new System.Collections.Generic.List<Table.Row.IFilter>(), selected );
@@ -439,6 +440,17 @@ namespace FileProfileAnalyzer
                 graph.Draw( graphics, 300, 400, profile.Table, new System.Collections.Generic.List<Table.Row.IFilter>(), selected );
                 Assert.Condition( !HasColor( bitmap, System.Drawing.Color.FromArgb( 0, 128, 0 ) ), "all rows active" );
             }
+        }
+
+        private static void TestTestSuite()
+        {
+            // a test that throws fails, and the run goes on to its report
+            TestSuite.TestSuite suite = new TestSuite.TestSuite();
+            suite.Add( delegate { throw new InvalidOperationException( "thrown on purpose" ); } );
+            suite.Run();
+            System.Windows.Forms.Application.OpenForms[ System.Windows.Forms.Application.OpenForms.Count - 1 ].Close();
+
+            Assert.Condition( suite.Failed == 1, "a throwing test fails" );
         }
 
         private static bool HasColor( System.Drawing.Bitmap bitmap, System.Drawing.Color color )
@@ -829,6 +841,10 @@ namespace FileProfileAnalyzer
             }
 
             Assert.Condition( sum == 4 );       // all 4 unique paths should be found
+
+            // split per device, after a row with no device
+            table.Rows.Insert( 0, new Table.Row() );
+            Assert.Condition( table.Split( (int)Table.ColumnIndex.DEVICE_INDEX ).Count == 3, "split per device" );
         }
 
         private static void TestXBOX360ProfileLoader()

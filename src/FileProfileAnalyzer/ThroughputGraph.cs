@@ -165,6 +165,11 @@ namespace FileProfileAnalyzer
                     graphics.DrawLine(writePens[selectedIndexCount], xPosB + x, yPosB1 + y, xPosB + x, yPosB2 + y);
                 }
             }
+
+            readPens[0].Dispose();
+            readPens[1].Dispose();
+            writePens[0].Dispose();
+            writePens[1].Dispose();
         }
 
         private static Color sInactiveReadColor = Color.FromArgb(0, 128, 0);

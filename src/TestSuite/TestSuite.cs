@@ -22,6 +22,7 @@ namespace TestSuite
         {
             mTotalSucceeded = 0;
             mTotalFailed = 0;
+            mTestEntries.Clear();
 
             foreach (TestDelegate testDelegate in mTestDelegates)
             {
@@ -29,7 +30,15 @@ namespace TestSuite
                 entry.Delegate = testDelegate;
                 mTestEntries.Add(entry);
 
-                testDelegate();
+                try
+                {
+                    testDelegate();
+                }
+                catch (Exception exception)
+                {
+                    Detail_AddFailed();
+                    Detail_AddError(exception.ToString());
+                }
             }
 
             string text = string.Empty;
