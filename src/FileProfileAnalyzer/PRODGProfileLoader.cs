@@ -168,27 +168,27 @@ namespace FileProfileAnalyzer
                                 Table.Row row = new Table.Row();
 
                                 long time = GetTime(current);
-                                row.SetInt64((int)Table.Row.Field.Time, time);
+                                row.SetInt64(Table.Row.TIME_INDEX, time);
 
                                 string file = GetFile(current);
-                                row.SetString((int)Table.Row.Field.Path, file);
+                                row.SetString(Table.Row.FILE_INDEX, file);
 
                                 string action = GetAction(current);
 
                                 long actual = GetDeltaTime(lines, i);
-                                row.SetInt64((int)Table.Row.Field.Actual, actual);
+                                row.SetInt64(Table.Row.ACTUAL_TIME_INDEX, actual);
 
                                 if (action == "READ")
                                 {
-                                    row.SetInt64((int)Table.Row.Field.Size, GetReadBytes(current));
+                                    row.SetInt64(Table.Row.READ_SIZE_INDEX, GetReadBytes(current));
                                     long read = GetDeltaTime(lines, i);
-                                    row.SetInt64((int)Table.Row.Field.Read, read);
+                                    row.SetInt64(Table.Row.READ_TIME_INDEX, read);
                                     table.Rows.Add(row);
                                 }
                                 else if (action == "SEEK")
                                 {
                                     long seek = GetDeltaTime(lines, i);
-                                    row.SetInt64((int)Table.Row.Field.Seek, seek);
+                                    row.SetInt64(Table.Row.SEEK_TIME_INDEX, seek);
                                     table.Rows.Add(row);
                                 }
                             }

@@ -114,10 +114,10 @@ namespace FileProfileAnalyzer
             foreach (Table pathTable in mPerPathTables)
             {
                 Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Read);
-                pathTable.Rows[0].SetInt64((int)Table.Row.Field.Read_Duplicate, duplicateData);
+                pathTable.Rows[0].SetInt64(Table.Row.READ_DUPLICATE_INDEX, duplicateData);
 
                 Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Write);
-                pathTable.Rows[0].SetInt64((int)Table.Row.Field.Write_Duplicate, duplicateData);
+                pathTable.Rows[0].SetInt64(Table.Row.WRITE_DUPLICATE_INDEX, duplicateData);
             }
         }
 

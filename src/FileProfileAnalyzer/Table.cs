@@ -22,30 +22,6 @@ namespace FileProfileAnalyzer
             Write,
         }
 
-        // The columns of a row under the names that the tests use
-        public enum ColumnIndex
-        {
-            EVENT_INDEX = Row.TYPE_INDEX,
-            TAG_INDEX = Row.TAG_INDEX,
-            DEVICE_INDEX = Row.DEVICE_INDEX,
-            ARCHIVE_FILE_INDEX = Row.ARCHIVE_INDEX,
-            FILE_INDEX = Row.FILE_INDEX,
-            TIME_INDEX = Row.TIME_INDEX,
-            SEEK_TIME_INDEX = Row.SEEK_TIME_INDEX,
-            READ_TIME_INDEX = Row.READ_TIME_INDEX,
-            WRITE_TIME_INDEX = Row.WRITE_TIME_INDEX,
-            ACTUAL_TIME_INDEX = Row.ACTUAL_TIME_INDEX,
-            LAYER_INDEX = Row.LAYER_INDEX,
-            LOCATION_INDEX = Row.LOCATION_INDEX,
-            READ_OFFSET_INDEX = Row.OFFSET_INDEX,
-            READ_SIZE_INDEX = Row.READ_SIZE_INDEX,
-            WRITE_SIZE_INDEX = Row.WRITE_SIZE_INDEX,
-            DELAY_TIME_INDEX = Row.DELAY_TIME_INDEX,
-            IDLE_TIME_INDEX = Row.IDLE_TIME_INDEX,
-            THROUGHPUT_INDEX = Row.READ_THROUGHPUT_INDEX,
-            WRITE_THROUGHPUT_INDEX = Row.WRITE_THROUGHPUT_INDEX,
-        }
-
         public static Table Merge(List<Table> tables)
         {
             Table result = new Table();
@@ -894,23 +870,6 @@ namespace FileProfileAnalyzer
             public const int WRITE_DUPLICATE_INDEX = 23;
 
             public const int INDEX_COUNT = 24;
-
-            // The columns of a row under the names that the loaders use
-            public enum Field
-            {
-                Time = TIME_INDEX,
-                Path = FILE_INDEX,
-                Actual = ACTUAL_TIME_INDEX,
-                Size = READ_SIZE_INDEX,
-                Read = READ_TIME_INDEX,
-                Seek = SEEK_TIME_INDEX,
-                Layer = LAYER_INDEX,
-                Position = LOCATION_INDEX,
-                Read_Duplicate = READ_DUPLICATE_INDEX,
-                Write_Duplicate = WRITE_DUPLICATE_INDEX,
-                ThroughputRead = READ_THROUGHPUT_INDEX,
-                ThroughputWrite = WRITE_THROUGHPUT_INDEX,
-            }
 
             static private NumberFormatInfo sNumberFormatInfo;
 

@@ -185,14 +185,14 @@ namespace FileProfileAnalyzer
 
             Assert.Condition( table.Rows.Count == 5 );
 
-            Assert.Condition( table.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "data/common/config/loadtime_marker" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 4000 );
+            Assert.Condition( table.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "data/common/config/loadtime_marker" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.SEEK_TIME_INDEX ) == 4000 );
 
-            Assert.Condition( table.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.TIME_INDEX ) == 4000 );
-            Assert.Condition( table.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 3000 );
+            Assert.Condition( table.Rows[ 1 ].GetInt64( Table.Row.TIME_INDEX ) == 4000 );
+            Assert.Condition( table.Rows[ 1 ].GetInt64( Table.Row.SEEK_TIME_INDEX ) == 3000 );
 
-            Assert.Condition( table.Rows[ 2 ].GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 12 );
-            Assert.Condition( table.Rows[ 2 ].GetInt64( (int)Table.ColumnIndex.THROUGHPUT_INDEX ) == 2400 );
+            Assert.Condition( table.Rows[ 2 ].GetInt64( Table.Row.READ_SIZE_INDEX ) == 12 );
+            Assert.Condition( table.Rows[ 2 ].GetInt64( Table.Row.READ_THROUGHPUT_INDEX ) == 2400 );
         }
 
         private static void TestProfile()
@@ -312,14 +312,14 @@ namespace FileProfileAnalyzer
             Assert.Condition( table.Rows.Count == 12 );
 
             // first row
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.EVENT_INDEX ) == 1 );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX ) == 10532 );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX ) == 1048576 );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.TYPE_INDEX ) == 1 );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.WRITE_TIME_INDEX ) == 10532 );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.WRITE_SIZE_INDEX ) == 1048576 );
 
             // second row
-            Assert.Condition( table.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.EVENT_INDEX ) == 0 );
-            Assert.Condition( table.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX ) == 170 );
-            Assert.Condition( table.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 65536 );
+            Assert.Condition( table.Rows[ 1 ].GetInt64( Table.Row.TYPE_INDEX ) == 0 );
+            Assert.Condition( table.Rows[ 1 ].GetInt64( Table.Row.READ_TIME_INDEX ) == 170 );
+            Assert.Condition( table.Rows[ 1 ].GetInt64( Table.Row.READ_SIZE_INDEX ) == 65536 );
 
         }
         
@@ -360,18 +360,18 @@ namespace FileProfileAnalyzer
 
             Table table = new Table();
             Table.Row row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 2000 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 3000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 6000 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 1572864 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 2000 );
+            row.SetInt64( Table.Row.READ_TIME_INDEX, 3000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 6000 );
+            row.SetInt64( Table.Row.READ_SIZE_INDEX, 1572864 );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 10000 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX, 4000 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 2048 );
+            row.SetInt64( Table.Row.TIME_INDEX, 10000 );
+            row.SetInt64( Table.Row.WRITE_TIME_INDEX, 4000 );
+            row.SetInt64( Table.Row.WRITE_SIZE_INDEX, 2048 );
             table.Rows.Add( row );
             table.Update();
-            table.Rows[ 0 ].SetInt64( (int)Table.Row.Field.Read_Duplicate, 512 );
+            table.Rows[ 0 ].SetInt64( Table.Row.READ_DUPLICATE_INDEX, 512 );
 
             string summary = table.CreateTotalsSummaryString();
             Assert.Condition( summary.Contains( "Total time = 14 ms" ), summary );
@@ -383,21 +383,21 @@ namespace FileProfileAnalyzer
         private static void TestTableFilter()
         {
             Table.Row row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 500 );
+            row.SetString( Table.Row.DEVICE_INDEX, "A:" );
+            row.SetInt64( Table.Row.TIME_INDEX, 1000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 500 );
 
             System.Collections.Generic.List<Table.Row.IFilter> filters = new System.Collections.Generic.List<Table.Row.IFilter>();
             Assert.Condition( row.Filter( filters ), "no filter" );
 
-            filters.Add( new Table.Row.StringFilter( "A:", (int)Table.ColumnIndex.DEVICE_INDEX ) );
-            filters.Add( new Table.Row.RangeFilter( 400, 500, (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ) );
+            filters.Add( new Table.Row.StringFilter( "A:", Table.Row.DEVICE_INDEX ) );
+            filters.Add( new Table.Row.RangeFilter( 400, 500, Table.Row.ACTUAL_TIME_INDEX ) );
             filters.Add( new Table.Row.TimeFilter( 1200, 1500 ) );
             Assert.Condition( row.Filter( filters ), "inside and on the bounds" );
             Assert.Condition( new Table.Row.TimeFilter( 0, 1000 ).Filter( row ), "start on the bound" );
 
-            Assert.Condition( !new Table.Row.StringFilter( "B:", (int)Table.ColumnIndex.DEVICE_INDEX ).Filter( row ), "other string" );
-            Assert.Condition( !new Table.Row.RangeFilter( 501, 600, (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ).Filter( row ), "out of range" );
+            Assert.Condition( !new Table.Row.StringFilter( "B:", Table.Row.DEVICE_INDEX ).Filter( row ), "other string" );
+            Assert.Condition( !new Table.Row.RangeFilter( 501, 600, Table.Row.ACTUAL_TIME_INDEX ).Filter( row ), "out of range" );
             Assert.Condition( !new Table.Row.TimeFilter( 1501, 2000 ).Filter( row ), "after the time" );
 
             filters.Add( new Table.Row.TimeFilter( 0, 999 ) );
@@ -408,11 +408,11 @@ namespace FileProfileAnalyzer
         {
             Table table = new Table();
             Table.Row row0 = new Table.Row();
-            row0.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 100 );
+            row0.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 100 );
             table.Rows.Add( row0 );
             Table.Row row1 = new Table.Row();
-            row1.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000 );
-            row1.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 200 );
+            row1.SetInt64( Table.Row.TIME_INDEX, 1000 );
+            row1.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 200 );
             table.Rows.Add( row1 );
 
             Assert.Condition( table.GetRowOnTime( 50 ) == row0, "within a row" );
@@ -472,33 +472,33 @@ namespace FileProfileAnalyzer
         private static void TestTableRow()
         {
             Table.Row row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.EVENT_INDEX, 1234567890 );
-            row.SetString( (int)Table.ColumnIndex.TAG_INDEX, "TAG" );
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "DEVICE" );
-            row.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "ARCHIVE" );
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "FILE" );
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1111 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 2222 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 3333 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 4444 );
-            row.SetInt64( (int)Table.ColumnIndex.LAYER_INDEX, 5555 );
-            row.SetInt64( (int)Table.ColumnIndex.LOCATION_INDEX, 6666 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 7777 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 8888 );
+            row.SetInt64( Table.Row.TYPE_INDEX, 1234567890 );
+            row.SetString( Table.Row.TAG_INDEX, "TAG" );
+            row.SetString( Table.Row.DEVICE_INDEX, "DEVICE" );
+            row.SetString( Table.Row.ARCHIVE_INDEX, "ARCHIVE" );
+            row.SetString( Table.Row.FILE_INDEX, "FILE" );
+            row.SetInt64( Table.Row.TIME_INDEX, 1111 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 2222 );
+            row.SetInt64( Table.Row.READ_TIME_INDEX, 3333 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 4444 );
+            row.SetInt64( Table.Row.LAYER_INDEX, 5555 );
+            row.SetInt64( Table.Row.LOCATION_INDEX, 6666 );
+            row.SetInt64( Table.Row.OFFSET_INDEX, 7777 );
+            row.SetInt64( Table.Row.READ_SIZE_INDEX, 8888 );
 
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.EVENT_INDEX ) == 1234567890, "EVENT_INDEX" );
-            Assert.Condition( row.GetString( (int)Table.ColumnIndex.TAG_INDEX ) == "TAG", "TAG_INDEX" );
-            Assert.Condition( row.GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "DEVICE", "DEVICE_INDEX" );
-            Assert.Condition( row.GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "ARCHIVE", "ARCHIVE_FILE_INDEX" );
-            Assert.Condition( row.GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "FILE", "FILE_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.TIME_INDEX ) == 1111, "TIME_INDEX" ); 
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 2222, "SEEK_TIME_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX ) == 3333, "READ_TIME_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ) == 4444, "ACTUAL_TIME_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.LAYER_INDEX ) == 5555, "LAYER_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.LOCATION_INDEX ) == 6666, "LOCATION_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX ) == 7777, "READ_OFFSET_INDEX" );
-            Assert.Condition( row.GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 8888, "READ_SIZE_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.TYPE_INDEX ) == 1234567890, "EVENT_INDEX" );
+            Assert.Condition( row.GetString( Table.Row.TAG_INDEX ) == "TAG", "TAG_INDEX" );
+            Assert.Condition( row.GetString( Table.Row.DEVICE_INDEX ) == "DEVICE", "DEVICE_INDEX" );
+            Assert.Condition( row.GetString( Table.Row.ARCHIVE_INDEX ) == "ARCHIVE", "ARCHIVE_FILE_INDEX" );
+            Assert.Condition( row.GetString( Table.Row.FILE_INDEX ) == "FILE", "FILE_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.TIME_INDEX ) == 1111, "TIME_INDEX" ); 
+            Assert.Condition( row.GetInt64( Table.Row.SEEK_TIME_INDEX ) == 2222, "SEEK_TIME_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.READ_TIME_INDEX ) == 3333, "READ_TIME_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.ACTUAL_TIME_INDEX ) == 4444, "ACTUAL_TIME_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.LAYER_INDEX ) == 5555, "LAYER_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.LOCATION_INDEX ) == 6666, "LOCATION_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.OFFSET_INDEX ) == 7777, "READ_OFFSET_INDEX" );
+            Assert.Condition( row.GetInt64( Table.Row.READ_SIZE_INDEX ) == 8888, "READ_SIZE_INDEX" );
         }
 
         private static void TestTableUpdate0()
@@ -507,32 +507,32 @@ namespace FileProfileAnalyzer
 
             // row 0
             Table.Row row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000000 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 5000 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 70000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 80000 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 7000 );
+            row.SetInt64( Table.Row.TIME_INDEX, 1000000 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 5000 );
+            row.SetInt64( Table.Row.READ_TIME_INDEX, 70000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 80000 );
+            row.SetInt64( Table.Row.READ_SIZE_INDEX, 7000 );
             table.Rows.Add( row );
 
             // row 1
             row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 2000000 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 2500 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 35000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 40000 );
+            row.SetInt64( Table.Row.TIME_INDEX, 2000000 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 2500 );
+            row.SetInt64( Table.Row.READ_TIME_INDEX, 35000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 40000 );
             table.Rows.Add( row );
 
             // Update
             table.Update();
 
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.TIME_INDEX ) == 0, "Start time != 0" );
-            Assert.Condition( table.SumColumn( (int)Table.ColumnIndex.TIME_INDEX ) == 1000000, "SumColumn" );
-            Assert.Condition( table.MinColumn( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 2500, "MinColumn" );
-            Assert.Condition( table.MaxColumn( (int)Table.ColumnIndex.READ_TIME_INDEX ) == 70000, "MaxColumn" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.TIME_INDEX ) == 0, "Start time != 0" );
+            Assert.Condition( table.SumColumn( Table.Row.TIME_INDEX ) == 1000000, "SumColumn" );
+            Assert.Condition( table.MinColumn( Table.Row.SEEK_TIME_INDEX ) == 2500, "MinColumn" );
+            Assert.Condition( table.MaxColumn( Table.Row.READ_TIME_INDEX ) == 70000, "MaxColumn" );
 
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.IDLE_TIME_INDEX ) == 1000000 - 80000, "IDLE_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.DELAY_TIME_INDEX ) == 80000 - ( 5000 + 70000 ), "DELAY_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.THROUGHPUT_INDEX ) == 100000, "THROUGHPUT_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.IDLE_TIME_INDEX ) == 1000000 - 80000, "IDLE_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.DELAY_TIME_INDEX ) == 80000 - ( 5000 + 70000 ), "DELAY_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.READ_THROUGHPUT_INDEX ) == 100000, "THROUGHPUT_INDEX" );
         }
 
         private static void TestTableUpdate1()
@@ -541,27 +541,27 @@ namespace FileProfileAnalyzer
 
             // row 0
             Table.Row row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000000 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 5000 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 70000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 40000 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 7000 );
+            row.SetInt64( Table.Row.TIME_INDEX, 1000000 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 5000 );
+            row.SetInt64( Table.Row.READ_TIME_INDEX, 70000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 40000 );
+            row.SetInt64( Table.Row.READ_SIZE_INDEX, 7000 );
             table.Rows.Add( row );
 
             // row 1
             row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 2000000 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 2500 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 35000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 20000 );
+            row.SetInt64( Table.Row.TIME_INDEX, 2000000 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 2500 );
+            row.SetInt64( Table.Row.READ_TIME_INDEX, 35000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 20000 );
             table.Rows.Add( row );
 
             // Update
             table.Update();
 
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.IDLE_TIME_INDEX ) == 1000000 - ( 5000 + 70000 ), "IDLE_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.DELAY_TIME_INDEX ) == 0, "DELAY_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.THROUGHPUT_INDEX ) == 100000, "THROUGHPUT_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.IDLE_TIME_INDEX ) == 1000000 - ( 5000 + 70000 ), "IDLE_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.DELAY_TIME_INDEX ) == 0, "DELAY_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.READ_THROUGHPUT_INDEX ) == 100000, "THROUGHPUT_INDEX" );
         }
 
         private static void TestTableWriteThroughput()
@@ -570,27 +570,27 @@ namespace FileProfileAnalyzer
 
             // row 0
             Table.Row row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000000 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 5000 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX, 70000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 40000 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 7000 );
+            row.SetInt64( Table.Row.TIME_INDEX, 1000000 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 5000 );
+            row.SetInt64( Table.Row.WRITE_TIME_INDEX, 70000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 40000 );
+            row.SetInt64( Table.Row.WRITE_SIZE_INDEX, 7000 );
             table.Rows.Add( row );
 
             // row 1
             row = new Table.Row();
-            row.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 2000000 );
-            row.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 2500 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX, 35000 );
-            row.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 20000 );
+            row.SetInt64( Table.Row.TIME_INDEX, 2000000 );
+            row.SetInt64( Table.Row.SEEK_TIME_INDEX, 2500 );
+            row.SetInt64( Table.Row.WRITE_TIME_INDEX, 35000 );
+            row.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 20000 );
             table.Rows.Add( row );
 
             // Update
             table.Update();
 
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.IDLE_TIME_INDEX ) == 1000000 - ( 5000 + 70000 ) );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.DELAY_TIME_INDEX ) == 0 );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.WRITE_THROUGHPUT_INDEX ) == 100000 );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.IDLE_TIME_INDEX ) == 1000000 - ( 5000 + 70000 ) );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.DELAY_TIME_INDEX ) == 0 );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.WRITE_THROUGHPUT_INDEX ) == 100000 );
         }
 
         private static void TestTableDuplicateRead()
@@ -599,16 +599,16 @@ namespace FileProfileAnalyzer
 
             // row 0
             Table.Row row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "FILE" );
-            row.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 0 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 10 );
+            row.SetString( Table.Row.FILE_INDEX, "FILE" );
+            row.SetInt64( Table.Row.OFFSET_INDEX, 0 );
+            row.SetInt64( Table.Row.READ_SIZE_INDEX, 10 );
             table.Rows.Add( row );
 
             // row 1
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "FILE" );
-            row.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 5 );
-            row.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 10 );
+            row.SetString( Table.Row.FILE_INDEX, "FILE" );
+            row.SetInt64( Table.Row.OFFSET_INDEX, 5 );
+            row.SetInt64( Table.Row.READ_SIZE_INDEX, 10 );
             table.Rows.Add( row );
 
             // Update
@@ -628,16 +628,16 @@ namespace FileProfileAnalyzer
 
             // row 0
             Table.Row row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "FILE" );
-            row.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 0 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 10 );
+            row.SetString( Table.Row.FILE_INDEX, "FILE" );
+            row.SetInt64( Table.Row.OFFSET_INDEX, 0 );
+            row.SetInt64( Table.Row.WRITE_SIZE_INDEX, 10 );
             table.Rows.Add( row );
 
             // row 1
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "FILE" );
-            row.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 5 );
-            row.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 10 );
+            row.SetString( Table.Row.FILE_INDEX, "FILE" );
+            row.SetInt64( Table.Row.OFFSET_INDEX, 5 );
+            row.SetInt64( Table.Row.WRITE_SIZE_INDEX, 10 );
             table.Rows.Add( row );
 
             // Update
@@ -657,38 +657,38 @@ namespace FileProfileAnalyzer
 
             // a read row
             Table.Row row0 = new Table.Row();
-            row0.SetInt64( (int)Table.ColumnIndex.EVENT_INDEX, 0 );
-            row0.SetString( (int)Table.ColumnIndex.TAG_INDEX, "READ_TAG" );
-            row0.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "READ:" );
-            row0.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "READ_ARCHIVE" );
-            row0.SetString( (int)Table.ColumnIndex.FILE_INDEX, "READ_FILE" );
-            row0.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 1000 );
-            row0.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 200 );
-            row0.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 600 );
-            row0.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 900 );
-            row0.SetInt64( (int)Table.ColumnIndex.LAYER_INDEX, 1 );
-            row0.SetInt64( (int)Table.ColumnIndex.LOCATION_INDEX, 1024 );
-            row0.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 512 );
-            row0.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 256 );
+            row0.SetInt64( Table.Row.TYPE_INDEX, 0 );
+            row0.SetString( Table.Row.TAG_INDEX, "READ_TAG" );
+            row0.SetString( Table.Row.DEVICE_INDEX, "READ:" );
+            row0.SetString( Table.Row.ARCHIVE_INDEX, "READ_ARCHIVE" );
+            row0.SetString( Table.Row.FILE_INDEX, "READ_FILE" );
+            row0.SetInt64( Table.Row.TIME_INDEX, 1000 );
+            row0.SetInt64( Table.Row.SEEK_TIME_INDEX, 200 );
+            row0.SetInt64( Table.Row.READ_TIME_INDEX, 600 );
+            row0.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 900 );
+            row0.SetInt64( Table.Row.LAYER_INDEX, 1 );
+            row0.SetInt64( Table.Row.LOCATION_INDEX, 1024 );
+            row0.SetInt64( Table.Row.OFFSET_INDEX, 512 );
+            row0.SetInt64( Table.Row.READ_SIZE_INDEX, 256 );
             table.Rows.Add( row0 );
 
             // a write row
             Table.Row row1 = new Table.Row();
-            row1.SetInt64( (int)Table.ColumnIndex.EVENT_INDEX, 1 );
-            row1.SetString( (int)Table.ColumnIndex.TAG_INDEX, "WRITE_TAG" );
-            row1.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "WRITE:" );
-            row1.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "WRITE_ARCHIVE" );
-            row1.SetString( (int)Table.ColumnIndex.FILE_INDEX, "WRITE_FILE" );
-            row1.SetInt64( (int)Table.ColumnIndex.TIME_INDEX, 2000 );
-            row1.SetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX, 150 );
-            row1.SetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX, 450 );
-            row1.SetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX, 700 );
-            row1.SetInt64( (int)Table.ColumnIndex.LAYER_INDEX, 2 );
-            row1.SetInt64( (int)Table.ColumnIndex.LOCATION_INDEX, 512 );
-            row1.SetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX, 1024 );
-            row1.SetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX, 2048 );
-            row1.SetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX, 50 );
-            row1.SetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX, 4096 );
+            row1.SetInt64( Table.Row.TYPE_INDEX, 1 );
+            row1.SetString( Table.Row.TAG_INDEX, "WRITE_TAG" );
+            row1.SetString( Table.Row.DEVICE_INDEX, "WRITE:" );
+            row1.SetString( Table.Row.ARCHIVE_INDEX, "WRITE_ARCHIVE" );
+            row1.SetString( Table.Row.FILE_INDEX, "WRITE_FILE" );
+            row1.SetInt64( Table.Row.TIME_INDEX, 2000 );
+            row1.SetInt64( Table.Row.SEEK_TIME_INDEX, 150 );
+            row1.SetInt64( Table.Row.READ_TIME_INDEX, 450 );
+            row1.SetInt64( Table.Row.ACTUAL_TIME_INDEX, 700 );
+            row1.SetInt64( Table.Row.LAYER_INDEX, 2 );
+            row1.SetInt64( Table.Row.LOCATION_INDEX, 512 );
+            row1.SetInt64( Table.Row.OFFSET_INDEX, 1024 );
+            row1.SetInt64( Table.Row.READ_SIZE_INDEX, 2048 );
+            row1.SetInt64( Table.Row.WRITE_TIME_INDEX, 50 );
+            row1.SetInt64( Table.Row.WRITE_SIZE_INDEX, 4096 );
             table.Rows.Add( row1 );
 
             // XML
@@ -702,62 +702,62 @@ namespace FileProfileAnalyzer
             Assert.Condition( readTable.Rows.Count == 2, "readTable.Rows.Count != 2" );
 
             // read row
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.EVENT_INDEX ) == 0, "READ - EVENT_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.TAG_INDEX ) == "READ_TAG", "READ - TAG_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "READ:", "READ - DEVICE_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "READ_ARCHIVE", "READ - ARCHIVE_FILE_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "READ_FILE", "READ - FILE_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.TIME_INDEX ) == 0, "READ - TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 200, "READ - SEEK_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX ) == 600, "READ - READ_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ) == 900, "READ - ACTUAL_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.LAYER_INDEX ) == 1, "READ - LAYER_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.LOCATION_INDEX ) == 1024, "READ - LOCATION_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX ) == 512, "READ - READ_OFFSET_INDEX" );
-            Assert.Condition( readTable.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 256, "READ - READ_SIZE_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.TYPE_INDEX ) == 0, "READ - EVENT_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetString( Table.Row.TAG_INDEX ) == "READ_TAG", "READ - TAG_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetString( Table.Row.DEVICE_INDEX ) == "READ:", "READ - DEVICE_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetString( Table.Row.ARCHIVE_INDEX ) == "READ_ARCHIVE", "READ - ARCHIVE_FILE_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "READ_FILE", "READ - FILE_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.TIME_INDEX ) == 0, "READ - TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.SEEK_TIME_INDEX ) == 200, "READ - SEEK_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.READ_TIME_INDEX ) == 600, "READ - READ_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.ACTUAL_TIME_INDEX ) == 900, "READ - ACTUAL_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.LAYER_INDEX ) == 1, "READ - LAYER_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.LOCATION_INDEX ) == 1024, "READ - LOCATION_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.OFFSET_INDEX ) == 512, "READ - READ_OFFSET_INDEX" );
+            Assert.Condition( readTable.Rows[ 0 ].GetInt64( Table.Row.READ_SIZE_INDEX ) == 256, "READ - READ_SIZE_INDEX" );
 
             // write row
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.EVENT_INDEX ) == 1, "WRITE - EVENT_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetString( (int)Table.ColumnIndex.TAG_INDEX ) == "WRITE_TAG", "WRITE - TAG_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "WRITE:", "WRITE - DEVICE_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "WRITE_ARCHIVE", "WRITE - ARCHIVE_FILE_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "WRITE_FILE", "WRITE - FILE_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.TIME_INDEX ) == 1000, "WRITE - TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 150, "WRITE - SEEK_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX ) == 450, "WRITE - READ_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ) == 700, "WRITE - ACTUAL_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.LAYER_INDEX ) == 2, "WRITE - LAYER_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.LOCATION_INDEX ) == 512, "WRITE - LOCATION_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_OFFSET_INDEX ) == 1024, "WRITE - READ_OFFSET_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 2048, "WRITE - READ_SIZE_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.WRITE_TIME_INDEX ) == 50, "WRITE - WRITE_TIME_INDEX" );
-            Assert.Condition( readTable.Rows[ 1 ].GetInt64( (int)Table.ColumnIndex.WRITE_SIZE_INDEX ) == 4096, "WRITE - WRITE_SIZE_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.TYPE_INDEX ) == 1, "WRITE - EVENT_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetString( Table.Row.TAG_INDEX ) == "WRITE_TAG", "WRITE - TAG_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetString( Table.Row.DEVICE_INDEX ) == "WRITE:", "WRITE - DEVICE_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetString( Table.Row.ARCHIVE_INDEX ) == "WRITE_ARCHIVE", "WRITE - ARCHIVE_FILE_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetString( Table.Row.FILE_INDEX ) == "WRITE_FILE", "WRITE - FILE_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.TIME_INDEX ) == 1000, "WRITE - TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.SEEK_TIME_INDEX ) == 150, "WRITE - SEEK_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.READ_TIME_INDEX ) == 450, "WRITE - READ_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.ACTUAL_TIME_INDEX ) == 700, "WRITE - ACTUAL_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.LAYER_INDEX ) == 2, "WRITE - LAYER_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.LOCATION_INDEX ) == 512, "WRITE - LOCATION_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.OFFSET_INDEX ) == 1024, "WRITE - READ_OFFSET_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.READ_SIZE_INDEX ) == 2048, "WRITE - READ_SIZE_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.WRITE_TIME_INDEX ) == 50, "WRITE - WRITE_TIME_INDEX" );
+            Assert.Condition( readTable.Rows[ 1 ].GetInt64( Table.Row.WRITE_SIZE_INDEX ) == 4096, "WRITE - WRITE_SIZE_INDEX" );
         }
 
         private static void TestTableUnique()
         {
             Table table = new Table();
 
-            System.Collections.Generic.List<string> names = table.GetUniqueStrings( (int)Table.ColumnIndex.DEVICE_INDEX );
+            System.Collections.Generic.List<string> names = table.GetUniqueStrings( Table.Row.DEVICE_INDEX );
             Assert.Condition( names.Count == 0, "deviceNames.Count == 0" );
 
             Table.Row row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
+            row.SetString( Table.Row.DEVICE_INDEX, "A:" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "B:" );
+            row.SetString( Table.Row.DEVICE_INDEX, "B:" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
+            row.SetString( Table.Row.DEVICE_INDEX, "A:" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "C:" );
+            row.SetString( Table.Row.DEVICE_INDEX, "C:" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "B:" );
+            row.SetString( Table.Row.DEVICE_INDEX, "B:" );
             table.Rows.Add( row );
 
-            names = table.GetUniqueStrings( (int)Table.ColumnIndex.DEVICE_INDEX );
+            names = table.GetUniqueStrings( Table.Row.DEVICE_INDEX );
             Assert.Condition( names.Count == 3, "deviceNames.Count == 3" );
         }
         private static void TestTablePerPath()
@@ -766,29 +766,29 @@ namespace FileProfileAnalyzer
 
             // 4 unique path rows
             Table.Row row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
-            row.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "A0.big" );
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "F0.fil" );
+            row.SetString( Table.Row.DEVICE_INDEX, "A:" );
+            row.SetString( Table.Row.ARCHIVE_INDEX, "A0.big" );
+            row.SetString( Table.Row.FILE_INDEX, "F0.fil" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
-            row.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "A0.big" );
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "F0.fil" );
+            row.SetString( Table.Row.DEVICE_INDEX, "A:" );
+            row.SetString( Table.Row.ARCHIVE_INDEX, "A0.big" );
+            row.SetString( Table.Row.FILE_INDEX, "F0.fil" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "A:" );
-            row.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "A1.big" );
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "F0.fil" );
+            row.SetString( Table.Row.DEVICE_INDEX, "A:" );
+            row.SetString( Table.Row.ARCHIVE_INDEX, "A1.big" );
+            row.SetString( Table.Row.FILE_INDEX, "F0.fil" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "B:" );
-            row.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "B0.big" );
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "F0.fil" );
+            row.SetString( Table.Row.DEVICE_INDEX, "B:" );
+            row.SetString( Table.Row.ARCHIVE_INDEX, "B0.big" );
+            row.SetString( Table.Row.FILE_INDEX, "F0.fil" );
             table.Rows.Add( row );
             row = new Table.Row();
-            row.SetString( (int)Table.ColumnIndex.DEVICE_INDEX, "B:" );
-            row.SetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX, "B0.big" );
-            row.SetString( (int)Table.ColumnIndex.FILE_INDEX, "F1.fil" );
+            row.SetString( Table.Row.DEVICE_INDEX, "B:" );
+            row.SetString( Table.Row.ARCHIVE_INDEX, "B0.big" );
+            row.SetString( Table.Row.FILE_INDEX, "F1.fil" );
             table.Rows.Add( row );
 
             System.Collections.Generic.List<Table> tables = table.GetPerPathTables();
@@ -798,33 +798,33 @@ namespace FileProfileAnalyzer
             int sum = 0;
             foreach( Table outputTable in tables )
             {
-                if( outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "A:" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "A0.big" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "F0.fil" )
+                if( outputTable.Rows[ 0 ].GetString( Table.Row.DEVICE_INDEX ) == "A:" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.ARCHIVE_INDEX ) == "A0.big" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "F0.fil" )
                 {
                     Assert.Condition( outputTable.Rows.Count == 2 );
                     sum++;
                 }
                 else if(
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "A:" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "A1.big" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "F0.fil" )
+                    outputTable.Rows[ 0 ].GetString( Table.Row.DEVICE_INDEX ) == "A:" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.ARCHIVE_INDEX ) == "A1.big" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "F0.fil" )
                 {
                     Assert.Condition( outputTable.Rows.Count == 1 );
                     sum++;
                 }
                 else if(
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "B:" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "B0.big" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "F0.fil" )
+                    outputTable.Rows[ 0 ].GetString( Table.Row.DEVICE_INDEX ) == "B:" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.ARCHIVE_INDEX ) == "B0.big" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "F0.fil" )
                 {
                     Assert.Condition( outputTable.Rows.Count == 1 );
                     sum++;
                 }
                 else if(
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) == "B:" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) == "B0.big" &&
-                    outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "F1.fil" )
+                    outputTable.Rows[ 0 ].GetString( Table.Row.DEVICE_INDEX ) == "B:" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.ARCHIVE_INDEX ) == "B0.big" &&
+                    outputTable.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "F1.fil" )
                 {
                     Assert.Condition( outputTable.Rows.Count == 1 );
                     sum++;
@@ -832,11 +832,11 @@ namespace FileProfileAnalyzer
                 else
                 {
                     Assert.Condition( false, "Device = " +
-                        outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.DEVICE_INDEX ) +
+                        outputTable.Rows[ 0 ].GetString( Table.Row.DEVICE_INDEX ) +
                         ", Archive = " +
-                        outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.ARCHIVE_FILE_INDEX ) +
+                        outputTable.Rows[ 0 ].GetString( Table.Row.ARCHIVE_INDEX ) +
                         ", File = " +
-                        outputTable.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) );
+                        outputTable.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) );
                 }
             }
 
@@ -844,7 +844,7 @@ namespace FileProfileAnalyzer
 
             // split per device, after a row with no device
             table.Rows.Insert( 0, new Table.Row() );
-            Assert.Condition( table.Split( (int)Table.ColumnIndex.DEVICE_INDEX ).Count == 3, "split per device" );
+            Assert.Condition( table.Split( Table.Row.DEVICE_INDEX ).Count == 3, "split per device" );
         }
 
         private static void TestXBOX360ProfileLoader()
@@ -856,14 +856,14 @@ namespace FileProfileAnalyzer
             Table table = XBOX360ProfileLoader.LoadTable( "testdata/profile_xbox360_0.txt" );
 
             Assert.Condition( table.Rows.Count == 1, "table.Rows.Count == 1" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.TIME_INDEX ) == 0, "TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.SEEK_TIME_INDEX ) == 2222222, "SEEK_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.READ_TIME_INDEX ) == 3333333, "READ_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.LAYER_INDEX ) == 4, "LAYER_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.LOCATION_INDEX ) == 1137776640, "LOCATION_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.READ_SIZE_INDEX ) == 1592887296, "READ_SIZE_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetInt64( (int)Table.ColumnIndex.ACTUAL_TIME_INDEX ) == 88888888, "ACTUAL_TIME_INDEX" );
-            Assert.Condition( table.Rows[ 0 ].GetString( (int)Table.ColumnIndex.FILE_INDEX ) == "99999999999999999999999999999999999999999999999999999999999999999999999", "FILE_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.TIME_INDEX ) == 0, "TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.SEEK_TIME_INDEX ) == 2222222, "SEEK_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.READ_TIME_INDEX ) == 3333333, "READ_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.LAYER_INDEX ) == 4, "LAYER_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.LOCATION_INDEX ) == 1137776640, "LOCATION_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.READ_SIZE_INDEX ) == 1592887296, "READ_SIZE_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetInt64( Table.Row.ACTUAL_TIME_INDEX ) == 88888888, "ACTUAL_TIME_INDEX" );
+            Assert.Condition( table.Rows[ 0 ].GetString( Table.Row.FILE_INDEX ) == "99999999999999999999999999999999999999999999999999999999999999999999999", "FILE_INDEX" );
 
             {
                 table = XBOX360ProfileLoader.LoadTable( "testdata/profile_xbox360_6.txt" );

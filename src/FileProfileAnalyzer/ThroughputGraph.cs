@@ -42,13 +42,13 @@ namespace FileProfileAnalyzer
             
             for (int i = 0; i < table.Rows.Count; ++i)
             {
-                long read = table.Rows[i].GetInt64((int)Table.Row.Field.ThroughputRead);
+                long read = table.Rows[i].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
                 if(read > end)
                 {
                     end = read;
                 }
                
-                long write = table.Rows[i].GetInt64((int)Table.Row.Field.ThroughputWrite);
+                long write = table.Rows[i].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
                 if(write > end)
                 {
                     end = write;
@@ -93,30 +93,30 @@ namespace FileProfileAnalyzer
                     }
 
                     // Draw a line between this row and the next
-                    long time = table.Rows[i].GetInt64((int)Table.Row.Field.Time);
+                    long time = table.Rows[i].GetInt64(Table.Row.TIME_INDEX);
                     long duration;
                     if (i < table.Rows.Count - 1)
                     {
-                        duration = table.Rows[i + 1].GetInt64((int)Table.Row.Field.Time) - time;
+                        duration = table.Rows[i + 1].GetInt64(Table.Row.TIME_INDEX) - time;
                     }
                     else
                     {
-                        duration = table.Rows[i].GetInt64((int)Table.Row.Field.Actual);
+                        duration = table.Rows[i].GetInt64(Table.Row.ACTUAL_TIME_INDEX);
                     }
 
                     // Draw read throughput
-                    long timeA = table.Rows[i].GetInt64((int)Table.Row.Field.Time);
+                    long timeA = table.Rows[i].GetInt64(Table.Row.TIME_INDEX);
                     long timeB = timeA + duration;
                     
                     int xPosA = (int)(((timeA - mXAxisStart) * graphWidth) / XAxisRange);
                     int xPosB = (int)(((timeB - mXAxisStart) * graphWidth) / XAxisRange);
 
-                    long timeT1 = table.Rows[i].GetInt64((int)Table.Row.Field.ThroughputRead);
+                    long timeT1 = table.Rows[i].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
                     
                     long timeT2;
                     if(i < table.Rows.Count - 1)
                     {
-                        timeT2 = table.Rows[i+1].GetInt64((int)Table.Row.Field.ThroughputRead);
+                        timeT2 = table.Rows[i+1].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
                     }
                     else
                     {
@@ -138,12 +138,12 @@ namespace FileProfileAnalyzer
                     graphics.DrawLine(readPens[selectedIndexCount], xPosB + x, yPosT1 + y, xPosB + x, yPosT2 + y);
                     
                     // Draw write throughput
-                    long timeB1 = table.Rows[i].GetInt64((int)Table.Row.Field.ThroughputWrite);
+                    long timeB1 = table.Rows[i].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
                     
                     long timeB2;
                     if(i < table.Rows.Count - 1)
                     {
-                        timeB2 = table.Rows[i+1].GetInt64((int)Table.Row.Field.ThroughputWrite);
+                        timeB2 = table.Rows[i+1].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
                     }
                     else
                     {

@@ -98,24 +98,24 @@ namespace FileProfileAnalyzer
                                 Table.Row row = new Table.Row();
 
                                 string stime = line.Substring(0, 9);
-                                row.SetInt64((int)Table.Row.Field.Time, Int64.Parse(stime) * 1000);
+                                row.SetInt64(Table.Row.TIME_INDEX, Int64.Parse(stime) * 1000);
 
                                 string seek = line.Substring(22, 7);
-                                row.SetInt64((int)Table.Row.Field.Seek, Int64.Parse(seek));
+                                row.SetInt64(Table.Row.SEEK_TIME_INDEX, Int64.Parse(seek));
 
                                 string read = line.Substring(32, 7);
-                                row.SetInt64((int)Table.Row.Field.Read, Int64.Parse(read));
+                                row.SetInt64(Table.Row.READ_TIME_INDEX, Int64.Parse(read));
 
                                 string layer = line.Substring(42, 1);
-                                row.SetInt64((int)Table.Row.Field.Layer, Int64.Parse(layer));
+                                row.SetInt64(Table.Row.LAYER_INDEX, Int64.Parse(layer));
 
                                 long pos = Table.Row.Int64FromString(line.Substring(46, 7).Trim());
                                 pos *= SECTOR_SIZE;
-                                row.SetInt64((int)Table.Row.Field.Position, pos);
+                                row.SetInt64(Table.Row.LOCATION_INDEX, pos);
 
                                 string size = line.Substring(56, 9).Trim();
                                 size = (Int64.Parse(size) * SECTOR_SIZE).ToString();
-                                row.SetInt64((int)Table.Row.Field.Size, Int64.Parse(size));
+                                row.SetInt64(Table.Row.READ_SIZE_INDEX, Int64.Parse(size));
 
                                 string actual = line.Substring(66, 8).Trim();
 
@@ -124,10 +124,10 @@ namespace FileProfileAnalyzer
                                     actual = "0";
                                 }
 
-                                row.SetInt64((int)Table.Row.Field.Actual, Int64.Parse(actual));
+                                row.SetInt64(Table.Row.ACTUAL_TIME_INDEX, Int64.Parse(actual));
 
                                 string filenames = line.Substring(79);
-                                row.SetString((int)Table.Row.Field.Path, filenames);
+                                row.SetString(Table.Row.FILE_INDEX, filenames);
 
                                 table.Rows.Add(row);
                             }
