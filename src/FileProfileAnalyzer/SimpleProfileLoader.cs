@@ -92,17 +92,17 @@ namespace FileProfileAnalyzer
 						{
 							if (node2.Name == "Read")
 							{
-								Table.Row r1;
-								LoadEntry(node2, out r1);
-								r1.SetInt64(0, 0);
-								table.Rows.Add(r1);
+								Table.Row row;
+								LoadEntry(node2, out row);
+								row.SetInt64(Table.Row.TYPE_INDEX, Table.Row.EVENT_TYPE_READ);
+								table.Rows.Add(row);
 							}
 							else if (node2.Name == "Write")
 							{
-								Table.Row r1;
-								LoadEntry(node2, out r1);
-								r1.SetInt64(0, 1);
-								table.Rows.Add(r1);
+								Table.Row row;
+								LoadEntry(node2, out row);
+								row.SetInt64(Table.Row.TYPE_INDEX, Table.Row.EVENT_TYPE_WRITE);
+								table.Rows.Add(row);
 							}
 							else if (node2.Name == "OpenFail")
 							{
@@ -140,59 +140,59 @@ namespace FileProfileAnalyzer
 			{
 				if (attrib.Name == "tag")
 				{
-					row.SetString(1, attrib.Value);
+					row.SetString(Table.Row.TAG_INDEX, attrib.Value);
 				}
 				else if (attrib.Name == "device")
 				{
-					row.SetString(2, attrib.Value);
+					row.SetString(Table.Row.DEVICE_INDEX, attrib.Value);
 				}
 				else if (attrib.Name == "bigfile")
 				{
-					row.SetString(3, attrib.Value);
+					row.SetString(Table.Row.ARCHIVE_INDEX, attrib.Value);
 				}
 				else if (attrib.Name == "file")
 				{
-					row.SetString(4, attrib.Value);
+					row.SetString(Table.Row.FILE_INDEX, attrib.Value);
 				}
 				else if (attrib.Name == "time")
 				{
-					row.SetInt64(5, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.TIME_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "seekTime")
 				{
-					row.SetInt64(6, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.SEEK_TIME_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "readTime")
 				{
-					row.SetInt64(7, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.READ_TIME_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "writeTime")
 				{
-					row.SetInt64(8, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.WRITE_TIME_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "actualTime")
 				{
-					row.SetInt64(9, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.ACTUAL_TIME_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "location")
 				{
-					row.SetInt64(11, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.LOCATION_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "readOffset" || attrib.Name == "writeOffset")
 				{
-					row.SetInt64(12, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.OFFSET_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "readSize")
 				{
-					row.SetInt64(13, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.READ_SIZE_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "writeSize")
 				{
-					row.SetInt64(14, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.WRITE_SIZE_INDEX, Int64.Parse(attrib.Value));
 				}
 				else if (attrib.Name == "priority")
 				{
-					row.SetInt64(15, Int64.Parse(attrib.Value));
+					row.SetInt64(Table.Row.PRIORITY_INDEX, Int64.Parse(attrib.Value));
 				}
 			}
 		}
