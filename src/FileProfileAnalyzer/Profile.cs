@@ -108,15 +108,15 @@ namespace FileProfileAnalyzer
             mPerPathTables = mTable.GetPerPathTables();
 
             long duplicateData;
-            long longDuplicateData;
-            long totalData;
+            long duplicateMin;
+            long duplicateMax;
 
             foreach (Table pathTable in mPerPathTables)
             {
-                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Read);
+                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out duplicateMin, out duplicateMax, Table.CalculateDuplicateInfoType.Read);
                 pathTable.Rows[0].SetInt64(Table.Row.READ_DUPLICATE_INDEX, duplicateData);
 
-                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out longDuplicateData, out totalData, Table.CalculateDuplicateInfoType.Write);
+                Table.CalculateDuplicateInfo(pathTable, out duplicateData, out duplicateMin, out duplicateMax, Table.CalculateDuplicateInfoType.Write);
                 pathTable.Rows[0].SetInt64(Table.Row.WRITE_DUPLICATE_INDEX, duplicateData);
             }
         }

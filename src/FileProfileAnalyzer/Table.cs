@@ -16,7 +16,7 @@ namespace FileProfileAnalyzer
             Write,
         }
         
-        private enum UpdateThoughputType
+        private enum UpdateThroughputType
         {
             Read,
             Write,
@@ -573,7 +573,7 @@ namespace FileProfileAnalyzer
             duplicateMin = long.MaxValue;
             duplicateMax = long.MinValue;
             long result = 0;
-            List<IntervalAndCount> intervals = Interval.CreateIntervalAndCount(CreateIntervalPoints(perFileTable, type));
+            List<IntervalAndCount> intervals = Interval.CreateIntervalAndCount(CreateIntervals(perFileTable, type));
 
             foreach (IntervalAndCount interval in intervals)
             {
@@ -606,11 +606,11 @@ namespace FileProfileAnalyzer
             }
         }
 
-        private static List<Interval> CreateIntervalPoints(Table preFileTable, CalculateDuplicateInfoType type)
+        private static List<Interval> CreateIntervals(Table perFileTable, CalculateDuplicateInfoType type)
         {
             List<Interval> result = new List<Interval>();
 
-            foreach (Row row in preFileTable.mRows)
+            foreach (Row row in perFileTable.mRows)
             {
                 long location = row.GetInt64(Row.LOCATION_INDEX);
                 long start = location;
@@ -749,7 +749,7 @@ namespace FileProfileAnalyzer
         }
 
 
-        private void UpdateThroughput(UpdateThoughputType type)
+        private void UpdateThroughput(UpdateThroughputType type)
         {
             int sizeIndex;
             int timeIndex;
@@ -757,15 +757,15 @@ namespace FileProfileAnalyzer
             
             switch (type) 
             {
-                case UpdateThoughputType.Read:
-                    sizeIndex = Row.READ_TIME_INDEX;
-                    timeIndex = Row.READ_SIZE_INDEX;
+                case UpdateThroughputType.Read:
+                    timeIndex = Row.READ_TIME_INDEX;
+                    sizeIndex = Row.READ_SIZE_INDEX;
                     throughputIndex = Row.READ_THROUGHPUT_INDEX;
                     break;
 
-                case UpdateThoughputType.Write:
-                    sizeIndex = Row.WRITE_TIME_INDEX;
-                    timeIndex = Row.WRITE_SIZE_INDEX;
+                case UpdateThroughputType.Write:
+                    timeIndex = Row.WRITE_TIME_INDEX;
+                    sizeIndex = Row.WRITE_SIZE_INDEX;
                     throughputIndex = Row.WRITE_THROUGHPUT_INDEX;
                     break;
 
@@ -776,11 +776,11 @@ namespace FileProfileAnalyzer
             foreach (Row row in mRows)
             {
                 long throughput = 0;
-                long time = row.GetInt64(sizeIndex);
+                long time = row.GetInt64(timeIndex);
 
                 if (time != 0)
                 {
-                    long size = row.GetInt64(timeIndex);
+                    long size = row.GetInt64(sizeIndex);
 
                     throughput = size * 1000000 / time;
                 }
@@ -792,8 +792,8 @@ namespace FileProfileAnalyzer
         
         private void UpdateThroughput()
         {
-            UpdateThroughput(UpdateThoughputType.Read);
-            UpdateThroughput(UpdateThoughputType.Write);
+            UpdateThroughput(UpdateThroughputType.Read);
+            UpdateThroughput(UpdateThroughputType.Write);
         }
 
 

@@ -66,8 +66,8 @@ namespace FileProfileAnalyzer
                 return;
             }
             
-            long graphWidth = (long)width;
-            long graphHeight = (long)height;
+            long graphWidth = width;
+            long graphHeight = height;
 
             Pen[] readPens = new Pen[2];
             readPens[0] = new Pen(sInactiveReadColor, 2);
@@ -81,13 +81,13 @@ namespace FileProfileAnalyzer
             {
                 if (table.Rows[i].Filter(filters))
                 {
-                    int selectedIndexCount = 0;
+                    int penIndex = 0;
 
                     for (int s = 0; s < selected.Rows.Count; s++)
                     {
                         if (object.ReferenceEquals(table.Rows[i], selected.Rows[s]))
                         {
-                            selectedIndexCount = 1;
+                            penIndex = 1;
                             break;
                         }
                     }
@@ -105,64 +105,63 @@ namespace FileProfileAnalyzer
                     }
 
                     // Draw read throughput
-                    long timeA = table.Rows[i].GetInt64(Table.Row.TIME_INDEX);
-                    long timeB = timeA + duration;
+                    long timeB = time + duration;
                     
-                    int xPosA = (int)(((timeA - mXAxisStart) * graphWidth) / XAxisRange);
+                    int xPosA = (int)(((time - mXAxisStart) * graphWidth) / XAxisRange);
                     int xPosB = (int)(((timeB - mXAxisStart) * graphWidth) / XAxisRange);
 
-                    long timeT1 = table.Rows[i].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
+                    long read1 = table.Rows[i].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
                     
-                    long timeT2;
+                    long read2;
                     if(i < table.Rows.Count - 1)
                     {
-                        timeT2 = table.Rows[i+1].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
+                        read2 = table.Rows[i+1].GetInt64(Table.Row.READ_THROUGHPUT_INDEX);
                     }
                     else
                     {
-                        timeT2 = timeT1;
+                        read2 = read1;
                     }
 
-                    int yPosT1 = (int)(graphHeight - 1 - ((timeT1 * graphHeight) / YAxisRange));
-                    if (yPosT1 > height - 1)
+                    int yPosRead1 = (int)(graphHeight - 1 - ((read1 * graphHeight) / YAxisRange));
+                    if (yPosRead1 > height - 1)
                     {
-                        yPosT1 = height - 1;
+                        yPosRead1 = height - 1;
                     }
-                    int yPosT2 = (int)(graphHeight - 1 - ((timeT2 * graphHeight) / YAxisRange));
-                    if (yPosT2 > height - 1)
+                    int yPosRead2 = (int)(graphHeight - 1 - ((read2 * graphHeight) / YAxisRange));
+                    if (yPosRead2 > height - 1)
                     {
-                        yPosT2 = height - 1;
+                        yPosRead2 = height - 1;
                     }
 
-                    graphics.DrawLine(readPens[selectedIndexCount], xPosA + x, yPosT1 + y, xPosB + x, yPosT1 + y);
-                    graphics.DrawLine(readPens[selectedIndexCount], xPosB + x, yPosT1 + y, xPosB + x, yPosT2 + y);
+                    graphics.DrawLine(readPens[penIndex], xPosA + x, yPosRead1 + y, xPosB + x, yPosRead1 + y);
+                    graphics.DrawLine(readPens[penIndex], xPosB + x, yPosRead1 + y, xPosB + x, yPosRead2 + y);
                     
                     // Draw write throughput
-                    long timeB1 = table.Rows[i].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
+                    long write1 = table.Rows[i].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
                     
-                    long timeB2;
+                    long write2;
                     if(i < table.Rows.Count - 1)
                     {
-                        timeB2 = table.Rows[i+1].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
+                        write2 = table.Rows[i+1].GetInt64(Table.Row.WRITE_THROUGHPUT_INDEX);
                     }
                     else
                     {
-                        timeB2 = timeB1;
+                        write2 = write1;
                     }
 
-                    int yPosB1 = (int)(graphHeight - 1 - ((timeB1 * graphHeight) / YAxisRange));
-                    if (yPosB1 > height - 1)
+                    int yPosWrite1 = (int)(graphHeight - 1 - ((write1 * graphHeight) / YAxisRange));
+                    if (yPosWrite1 > height - 1)
                     {
-                        yPosB1 = height - 1;
+                        yPosWrite1 = height - 1;
                     }
-                    int yPosB2 = (int)(graphHeight - 1 - ((timeB2 * graphHeight) / YAxisRange));
-                    if (yPosB2 > height - 1)
+                    int yPosWrite2 = (int)(graphHeight - 1 - ((write2 * graphHeight) / YAxisRange));
+                    if (yPosWrite2 > height - 1)
                     {
-                        yPosB2 = height - 1;
+                        yPosWrite2 = height - 1;
                     }
 
-                    graphics.DrawLine(writePens[selectedIndexCount], xPosA + x, yPosB1 + y, xPosB + x, yPosB1 + y);
-                    graphics.DrawLine(writePens[selectedIndexCount], xPosB + x, yPosB1 + y, xPosB + x, yPosB2 + y);
+                    graphics.DrawLine(writePens[penIndex], xPosA + x, yPosWrite1 + y, xPosB + x, yPosWrite1 + y);
+                    graphics.DrawLine(writePens[penIndex], xPosB + x, yPosWrite1 + y, xPosB + x, yPosWrite2 + y);
                 }
             }
 
