@@ -110,7 +110,7 @@ namespace FileProfileAnalyzer
             try
             {
                 string line;
-                int ovcount = 0;
+                int headerCount = 0;
 
                 // Count occurances of the header
                 using (FileStream inputFile = new FileStream(fileName, FileMode.Open, FileAccess.Read))
@@ -122,7 +122,7 @@ namespace FileProfileAnalyzer
                             line = inputStream.ReadLine();
                             if (line == HEADER)
                             {
-                                ovcount++;
+                                headerCount++;
                             }
                         }
                     }
@@ -139,9 +139,9 @@ namespace FileProfileAnalyzer
                             line = inputStream.ReadLine();
                             if (line == HEADER)
                             {
-                                ovcount--;
+                                headerCount--;
 
-                                if (ovcount == 0)
+                                if (headerCount == 0)
                                 {
                                     break;
                                 }

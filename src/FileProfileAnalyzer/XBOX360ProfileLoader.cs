@@ -16,11 +16,11 @@ namespace FileProfileAnalyzer
             {
                 using (FileStream inputFile = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
-                    using(StreamReader StreamReader = new StreamReader(inputFile))
+                    using(StreamReader inputStream = new StreamReader(inputFile))
                     {
-                        while (StreamReader.EndOfStream == false)
+                        while (inputStream.EndOfStream == false)
                         {
-                            line = StreamReader.ReadLine();
+                            line = inputStream.ReadLine();
                             if (line == HEADER)
                             {
                                 return true;
@@ -44,7 +44,7 @@ namespace FileProfileAnalyzer
             try
             {
                 string line;
-                int ovcount = 0;
+                int headerCount = 0;
                  
                 // Count occurances of the XBOX360-header
                 using (FileStream inputFile = new FileStream(filename, FileMode.Open, FileAccess.Read))
@@ -56,7 +56,7 @@ namespace FileProfileAnalyzer
                             line = inputStream.ReadLine();
                             if (line == HEADER)
                             {
-                                ovcount ++;
+                                headerCount ++;
                             }
                         }
                     }
@@ -73,9 +73,9 @@ namespace FileProfileAnalyzer
                             line = inputStream.ReadLine();
                             if (line == HEADER)
                             {
-                                ovcount--;
+                                headerCount--;
 
-                                if (ovcount == 0)
+                                if (headerCount == 0)
                                 {
                                     break;
                                 }
